@@ -1,0 +1,99 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class poolManager : MonoBehaviour {
+
+	public static poolManager current;
+	public GameObject eatableObject;
+	public GameObject player;
+	public GameObject virus;
+	public GameObject ejectedMass;
+	public List<GameObject> eatableObjects;
+	public List<GameObject> players;
+	public List<GameObject> viruses;
+	public List<GameObject> ejectedMasses;
+
+	void Awake () {
+		current = this;
+	}
+
+
+	void Start(){
+		for (int x = 0; x < 30; x++) {
+			PoolPlayer ();
+		}
+		for (int x = 0; x < 30; x++) {
+			PoolEjectedMass ();
+		}
+		for (int x = 0; x < 750; x++) {
+			PoolEatableObject ();
+		}
+	}
+	private GameObject PoolEjectedMass(){
+		GameObject obj = (GameObject)Instantiate (ejectedMass);
+		obj.SetActive (false);
+		ejectedMasses.Add (obj);
+		return obj;
+	}
+	public GameObject SpawnEjectedMass(Vector3 position){
+		for (int x = 0; x < ejectedMasses.Count; x++) {
+			if (ejectedMasses [x].activeInHierarchy==false) {
+				Transform transform = ejectedMasses[x].transform;
+				transform.position = position;
+				ejectedMasses [x].SetActive (true);
+				return ejectedMasses [x];
+			}
+		}
+		GameObject o = PoolEjectedMass ();
+		Transform t = o.transform;
+		t.position = position;
+		o.SetActive (true);
+		return o;
+	}
+	private GameObject PoolPlayer(){
+		//GameObject is in UnityEngine.dll
+		GameObject obj = (GameObject)Instantiate (player);
+		obj.SetActive (false);
+		players.Add (obj);
+		return obj;
+	}
+	public GameObject SpawnPlayer(Vector3 position){
+		for (int x = 0; x < players.Count; x++) {
+			if (players [x].activeInHierarchy==false) {
+				Transform transform = players[x].transform;
+				transform.position = position;
+				players [x].SetActive (true);
+				return players [x];
+			}
+		}
+
+		GameObject o = PoolPlayer ();
+		Transform t = o.transform;
+		t.position = position;
+		o.SetActive (true);
+		return o;
+	}
+	private GameObject PoolEatableObject(){
+		//GameObject is in UnityEngine.dll
+		GameObject obj = (GameObject)Instantiate (eatableObject);
+		obj.SetActive (false);
+		eatableObjects.Add (obj);
+		return obj;
+	}
+	public GameObject SpawnEatableObject(Vector3 position){
+		for (int x = 0; x < eatableObjects.Count; x++) {
+			if (eatableObjects [x].activeInHierarchy==false) {
+				Transform transform = eatableObjects[x].transform;
+				transform.position = position;
+				eatableObjects [x].SetActive (true);
+				return eatableObjects [x];
+			}
+		}
+
+		GameObject o = PoolEatableObject ();
+		Transform t = o.transform;
+		t.position = position;
+		o.SetActive (true);
+		return o;
+	}
+}
