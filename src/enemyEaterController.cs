@@ -14,7 +14,7 @@ public class enemyEaterController : MonoBehaviour {
 
     private void OnTriggerEnter2D(Collider2D coll) {
         if (player) {
-            if (coll.gameObject.tag == "enemy" || coll.gameObject.tag == "eatableObject") {
+            if (coll.gameObject.tag == "enemy" || coll.gameObject.tag == "eatableObject" || coll.gameObject.tag == "virus") {
                 if (!otherObjects.Contains(coll)) {
                     otherObjects.Add(coll);
                 }
@@ -30,7 +30,7 @@ public class enemyEaterController : MonoBehaviour {
 
     private void OnTriggerExit2D(Collider2D coll) {
         if (player) {
-            if (coll.gameObject.tag == "enemy" || coll.gameObject.tag == "eatableObject") {
+            if (coll.gameObject.tag == "enemy" || coll.gameObject.tag == "eatableObject" || coll.gameObject.tag == "virus") {
                 otherObjects.Remove(coll);
             }
         }
@@ -60,6 +60,13 @@ public class enemyEaterController : MonoBehaviour {
                 otherObjects.Remove(coll);
                 coll.gameObject.transform.parent.gameObject.SetActive(false);
             }
+        }
+
+        // A cell larger than a virus that covers its centre is split by it, and the virus goes.
+        if (player && coll.gameObject.tag == "virus" && playerCollider.OverlapPoint(coll.transform.position) && player.transform.localScale.x > coll.transform.localScale.x) {
+            player.splitByVirus();
+            otherObjects.Remove(coll);
+            coll.gameObject.SetActive(false);
         }
 
         if (player && coll.gameObject.tag == "eatableObject") {

@@ -28,6 +28,9 @@ public class poolManager : MonoBehaviour {
 		for (int x = 0; x < 750; x++) {
 			PoolEatableObject ();
 		}
+		for (int x = 0; x < 30; x++) {
+			PoolVirus ();
+		}
 	}
 	private GameObject PoolEjectedMass(){
 		GameObject obj = (GameObject)Instantiate (ejectedMass);
@@ -91,6 +94,28 @@ public class poolManager : MonoBehaviour {
 		}
 
 		GameObject o = PoolEatableObject ();
+		Transform t = o.transform;
+		t.position = position;
+		o.SetActive (true);
+		return o;
+	}
+	private GameObject PoolVirus(){
+		GameObject obj = (GameObject)Instantiate (virus);
+		obj.SetActive (false);
+		viruses.Add (obj);
+		return obj;
+	}
+	public GameObject SpawnVirus(Vector3 position){
+		for (int x = 0; x < viruses.Count; x++) {
+			if (viruses [x].activeInHierarchy==false) {
+				Transform transform = viruses[x].transform;
+				transform.position = position;
+				viruses [x].SetActive (true);
+				return viruses [x];
+			}
+		}
+
+		GameObject o = PoolVirus ();
 		Transform t = o.transform;
 		t.position = position;
 		o.SetActive (true);

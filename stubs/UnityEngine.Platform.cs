@@ -74,7 +74,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistentData");
+        static string dataPath = Path.Combine(Path.GetTempPath(), "persistentData");
+        /// <summary>The folder exists whenever it is read, as on a device.</summary>
+        public static string persistentDataPath { get => Directory.CreateDirectory(dataPath).FullName; set => dataPath = value; }
         public static bool isEditor { get; set; }
         public static NetworkReachability internetReachability { get; set; }
         /// <summary>The last URL given to OpenURL.</summary>
@@ -93,11 +95,7 @@ namespace UnityEngine
         public static int GetInt(string key) => all.TryGetValue(key, out int value) ? value : 0;
         public static void SetInt(string key, int value) => all[key] = value;
 
-        public static void Save()
-        {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllLines(file, all.Select(p => p.Key + "=" + p.Value));
-        }
+        public static void Save() => File.WriteAllLines(file, all.Select(p => p.Key + "=" + p.Value));
     }
 
     public enum TextureFormat { RGB24 }
