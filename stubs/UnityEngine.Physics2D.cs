@@ -166,7 +166,7 @@ namespace UnityEngine
             foreach (var (a, b) in touching.Where(p => !now.Contains(p)).ToList())
                 message("OnTriggerExit2D", a, b);
             touching.Clear();
-            touching.UnionWith(now);
+            touching.UnionWith(now.Where(p => p.Item1.live && p.Item2.live));
         }
 
         /// <summary>Sent to the scripts on the first collider's object while both colliders are active and enabled.</summary>
