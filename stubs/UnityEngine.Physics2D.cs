@@ -121,7 +121,7 @@ namespace UnityEngine
         /// <summary>The pairs given to IgnoreCollision; the stand-in resolves no collisions, so it only records them.</summary>
         public static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
 
-        static IEnumerable<Collider2D> colliders() => Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled);
+        static IEnumerable<Collider2D> colliders() => Engine.active<Collider2D>().Where(c => c.enabled);
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) => ignored.Add((collider1, collider2));
 
@@ -150,7 +150,7 @@ namespace UnityEngine
         /// </summary>
         internal static void step(float dt)
         {
-            foreach (Rigidbody2D body in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
+            foreach (Rigidbody2D body in Engine.active<Rigidbody2D>())
                 body.step(dt);
             var all = colliders().Select(c => (collider: c, shape: c.shape(), body: c.attachedRigidbody)).OrderBy(c => c.shape.centre.x - c.shape.extents.x).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();

@@ -25,12 +25,12 @@ namespace UnityEngine
         /// <summary>Sends OnBecameVisible and OnBecameInvisible when a renderer enters or leaves the camera's view.</summary>
         internal static void checkVisibility()
         {
-            Camera camera = Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c && c.enabled);
+            Camera camera = Engine.active<Camera>().FirstOrDefault(c => c.enabled);
             if (!camera)
                 return;
             Vector3 eye = camera.transform.position;
             float height = camera.orthographicSize, width = height * Screen.width / Screen.height;
-            foreach (Renderer r in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Renderer>()).Where(r => r.enabled).ToList())
+            foreach (Renderer r in Engine.active<Renderer>().Where(r => r.enabled))
             {
                 Vector3 p = r.transform.position, size = r.transform.lossyScale / 2f;
                 bool inView = MathF.Abs(p.x - eye.x) < width + MathF.Abs(size.x) && MathF.Abs(p.y - eye.y) < height + MathF.Abs(size.y);
