@@ -29,7 +29,7 @@ public class gameController : MonoBehaviour
     void fillMap()
     {
         poolManager pool = poolManager.current;
-        for (int i = countActive(pool.players) - objectRadar.current.getAllPlayerControllersByID(playerID).Length; i < aiCount; i++)
+        for (int i = objectRadar.current.getOtherPlayerControllersByID(playerID).Length; i < aiCount; i++)
             pool.SpawnPlayer(randomPoint());
         for (int i = countActive(pool.eatableObjects); i < eatableObjectCount; i++)
             pool.SpawnEatableObject(randomPoint());
