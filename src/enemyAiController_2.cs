@@ -117,6 +117,7 @@ public class enemyAiController_2 : MonoBehaviour {
 
     private void makeDecision(string playerID) {
         decidedDirection = new Vector3(0f, 0f, 0f);
+        willSplit = false;
         GameObject player = getPlayerByID(playerID);
         if (!player) {
             return;

@@ -38,7 +38,7 @@ public class enemyEaterController : MonoBehaviour {
 
     private void eatCheck() {
         if (otherObjects.Count > 0) {
-            for (int i = 0; i < otherObjects.Count; i++) {
+            for (int i = otherObjects.Count - 1; i >= 0; i--) {
                 eatEnemy(otherObjects[i]);
             }
         } else {

@@ -300,7 +300,7 @@ public class GameTests : IDisposable
         byte[] png = File.ReadAllBytes(Assert.Single(Directory.GetFiles(dataPath, "*.png")));
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
         AndroidJavaObject intent = AndroidJavaClass.currentActivity.startedIntent;
-        Assert.Equal(("android.intent.action.SEND", "image/jpeg"), (intent.action, intent.type));
+        Assert.Equal(("android.intent.action.SEND", "image/png"), (intent.action, intent.type));
         Assert.Contains("score on #celgame: 42", (string)intent.extras["android.intent.extra.TEXT"]);
         Assert.Equal(("shareButtonTab", (float?)42f), Assert.Single(GameAnalytics.events));
 
