@@ -30,7 +30,7 @@ public class Share : MonoBehaviour
     /// </summary>
     public IEnumerator ShareScreenshot()
     {
-        GameAnalytics.NewDesignEvent("shareButtonTab", (float)gameController.score); 
+        GameAnalytics.NewDesignEvent("shareButtonTab", gameController.score);
 
         isProcessing = true;
 

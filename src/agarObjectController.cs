@@ -198,7 +198,7 @@ public class agarObjectController : MonoBehaviour
                     if (childList[i].transform.localScale.x > this.transform.localScale.x)
                     {
                         Vector3 directionAtoB = childList[i].transform.position - this.transform.position;
-                        rb.AddForce((Vector2)(directionAtoB.normalized * joinForce));
+                        rb.AddForce(directionAtoB.normalized * joinForce);
                     }
                 }
             }

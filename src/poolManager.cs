@@ -33,7 +33,7 @@ public class poolManager : MonoBehaviour {
 		}
 	}
 	private GameObject PoolEjectedMass(){
-		GameObject obj = (GameObject)Instantiate (ejectedMass);
+		GameObject obj = Instantiate (ejectedMass);
 		obj.SetActive (false);
 		ejectedMasses.Add (obj);
 		return obj;
@@ -55,7 +55,7 @@ public class poolManager : MonoBehaviour {
 	}
 	private GameObject PoolPlayer(){
 		//GameObject is in UnityEngine.dll
-		GameObject obj = (GameObject)Instantiate (player);
+		GameObject obj = Instantiate (player);
 		obj.SetActive (false);
 		players.Add (obj);
 		return obj;
@@ -78,7 +78,7 @@ public class poolManager : MonoBehaviour {
 	}
 	private GameObject PoolEatableObject(){
 		//GameObject is in UnityEngine.dll
-		GameObject obj = (GameObject)Instantiate (eatableObject);
+		GameObject obj = Instantiate (eatableObject);
 		obj.SetActive (false);
 		eatableObjects.Add (obj);
 		return obj;
@@ -100,7 +100,7 @@ public class poolManager : MonoBehaviour {
 		return o;
 	}
 	private GameObject PoolVirus(){
-		GameObject obj = (GameObject)Instantiate (virus);
+		GameObject obj = Instantiate (virus);
 		obj.SetActive (false);
 		viruses.Add (obj);
 		return obj;
