@@ -5,7 +5,6 @@ public class destroyBoundry : MonoBehaviour
     void OnTriggerExit2D(Collider2D coll)
     {
         // Destroys the whole root hierarchy, not just the object that owns the collider.
-        GameObject colliderRoot = coll.gameObject.transform.root.gameObject;
-        Destroy(colliderRoot);
+        Destroy(coll.transform.root.gameObject);
     }
 }

@@ -7,7 +7,6 @@ public class eatableObjectController : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
-        spriteRenderer.color = new Color(Random.value, Random.value, Random.value);
+        GetComponent<SpriteRenderer>().color = new Color(Random.value, Random.value, Random.value);
     }
 }

@@ -41,15 +41,13 @@ public class poolManager : MonoBehaviour {
 	public GameObject SpawnEjectedMass(Vector3 position){
 		for (int x = 0; x < ejectedMasses.Count; x++) {
 			if (ejectedMasses [x].activeInHierarchy==false) {
-				Transform transform = ejectedMasses[x].transform;
-				transform.position = position;
+				ejectedMasses [x].transform.position = position;
 				ejectedMasses [x].SetActive (true);
 				return ejectedMasses [x];
 			}
 		}
 		GameObject o = PoolEjectedMass ();
-		Transform t = o.transform;
-		t.position = position;
+		o.transform.position = position;
 		o.SetActive (true);
 		return o;
 	}
@@ -63,16 +61,14 @@ public class poolManager : MonoBehaviour {
 	public GameObject SpawnPlayer(Vector3 position){
 		for (int x = 0; x < players.Count; x++) {
 			if (players [x].activeInHierarchy==false) {
-				Transform transform = players[x].transform;
-				transform.position = position;
+				players [x].transform.position = position;
 				players [x].SetActive (true);
 				return players [x];
 			}
 		}
 
 		GameObject o = PoolPlayer ();
-		Transform t = o.transform;
-		t.position = position;
+		o.transform.position = position;
 		o.SetActive (true);
 		return o;
 	}
@@ -86,16 +82,14 @@ public class poolManager : MonoBehaviour {
 	public GameObject SpawnEatableObject(Vector3 position){
 		for (int x = 0; x < eatableObjects.Count; x++) {
 			if (eatableObjects [x].activeInHierarchy==false) {
-				Transform transform = eatableObjects[x].transform;
-				transform.position = position;
+				eatableObjects [x].transform.position = position;
 				eatableObjects [x].SetActive (true);
 				return eatableObjects [x];
 			}
 		}
 
 		GameObject o = PoolEatableObject ();
-		Transform t = o.transform;
-		t.position = position;
+		o.transform.position = position;
 		o.SetActive (true);
 		return o;
 	}
@@ -108,16 +102,14 @@ public class poolManager : MonoBehaviour {
 	public GameObject SpawnVirus(Vector3 position){
 		for (int x = 0; x < viruses.Count; x++) {
 			if (viruses [x].activeInHierarchy==false) {
-				Transform transform = viruses[x].transform;
-				transform.position = position;
+				viruses [x].transform.position = position;
 				viruses [x].SetActive (true);
 				return viruses [x];
 			}
 		}
 
 		GameObject o = PoolVirus ();
-		Transform t = o.transform;
-		t.position = position;
+		o.transform.position = position;
 		o.SetActive (true);
 		return o;
 	}
