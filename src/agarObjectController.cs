@@ -371,7 +371,7 @@ public class agarObjectController : MonoBehaviour
         if (directionValue != Vector3.zero)
         {
             Quaternion rotation = Quaternion.identity;
-            rotation.SetFromToRotation(new Vector3(1, 0, 0), directionValue);
+            rotation.SetFromToRotation(Vector3.right, directionValue);
             attackPath.transform.localRotation = rotation;
         }
     }

@@ -23,7 +23,7 @@ public class animatorController : MonoBehaviour
         {
             if (camera.orthographicSize > maxCameraSize)
             {
-                transform.localScale = new Vector3(1, 1, 1);
+                transform.localScale = Vector3.one;
                 if (animator)
                     animator.enabled = false;
             }

@@ -116,7 +116,7 @@ public class enemyAiController_2 : MonoBehaviour {
     }
 
     private void makeDecision(string playerID) {
-        decidedDirection = new Vector3(0f, 0f, 0f);
+        decidedDirection = Vector3.zero;
         willSplit = false;
         GameObject player = getPlayerByID(playerID);
         if (!player) {
@@ -201,10 +201,10 @@ public class enemyAiController_2 : MonoBehaviour {
     }
 
     private Vector3 enemyDefenceCheck(GameObject player, agarObjectController agarObjectController) {
-        Vector3 _return = new Vector3(0f, 0f, 0f);
+        Vector3 _return = Vector3.zero;
 
-        Vector3 direction = new Vector3(0f, 0f, 0f);
-        Vector3 enemyDistance = new Vector3(0f, 0f, 0f);
+        Vector3 direction = Vector3.zero;
+        Vector3 enemyDistance = Vector3.zero;
 
         for (int i = 0; i < enemyIndex; i++) {
             agarObjectController enAgarOC = enemyList[i].GetComponent<agarObjectController>();

@@ -105,7 +105,7 @@ public class GameTests : IDisposable
     {
         empty();
         agarObjectController player = play(20f);
-        player.goToDirection(new Vector3(1f, 0f, 0f));
+        player.goToDirection(Vector3.right);
         scene.game.split();
         Assert.Single(pieces);
 
@@ -142,7 +142,7 @@ public class GameTests : IDisposable
     {
         empty();
         agarObjectController player = play(15f);
-        player.goToDirection(new Vector3(1f, 0f, 0f));
+        player.goToDirection(Vector3.right);
         scene.game.eject();
         Assert.Equal((15f, 0), (player.mass, active(poolManager.current.ejectedMasses)));
 
