@@ -50,9 +50,9 @@ public class Share : MonoBehaviour
         yield return new WaitForEndOfFrame();
         // This must come after WaitForEndOfFrame so that ReadPixels sees the fully rendered frame
         // that includes the swapped objects.
-        Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
-        ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-        ss.Apply();
+        Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
+        screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        screenshot.Apply();
 
         // Disable the objects
         foreach (GameObject obj in objectsToEnable)
@@ -67,8 +67,8 @@ public class Share : MonoBehaviour
         }
 
         // Save screenshot
-        byte[] dataToSave = ss.EncodeToPNG();
-        Destroy(ss);
+        byte[] dataToSave = screenshot.EncodeToPNG();
+        Destroy(screenshot);
         // The file name has one-second resolution, so two shares in the same second write to the
         // same file.
         string destination = System.IO.Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");

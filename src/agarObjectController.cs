@@ -43,7 +43,7 @@ public class agarObjectController : MonoBehaviour
     bool onScreen = true;
 
     //settings
-    static float decoyCoefficient = 200f;
+    static float decayCoefficient = 200f;
     static float reMergeTime = 20f;
     static float splitTreshold = 20f;
     static float ejectTreshold = 15f;
@@ -239,7 +239,7 @@ public class agarObjectController : MonoBehaviour
     {
         // Loses 1/200 of its mass each second. Mass 100 becomes 99.5, and any mass halves in about
         // 138 s.
-        mass -= mass / decoyCoefficient;
+        mass -= mass / decayCoefficient;
         if (!onScreen)
         {
             updateSize();

@@ -389,25 +389,25 @@ public class enemyAiController_2 : MonoBehaviour {
     }
 
     private void virusAttack(GameObject player, agarObjectController agarObjectController) {
-        int AVO_virusMinSize = 300;
-        int AVO_playerMinSize = 100;
-        float AVO_checkDistance = 75f;
-        float AVO_safeDistance = 50f;
-        float AVO_chargeDistance = 20f;
+        int virusMinSize = 300;
+        int playerMinSize = 100;
+        float checkDistance = 75f;
+        float safeDistance = 50f;
+        float chargeDistance = 20f;
 
-        if (agarObjectController.mass < AVO_playerMinSize) {
+        if (agarObjectController.mass < playerMinSize) {
             return;
         }
 
-        GameObject[] AVO_viruses;
+        GameObject[] virusesBuffer;
 
         int index = 0;
-        GameObject[] AVO_enemies_possible_killer = new GameObject[enemyIndex];
+        GameObject[] possibleKillers = new GameObject[enemyIndex];
         for (int j = 0; j < enemyIndex; j++) {
             if (enemyList[j]) {
-                agarObjectController AVO_enAgarOC = enemyList[j].GetComponent<agarObjectController>();
-                if (AVO_enAgarOC.mass > AVO_virusMinSize && AVO_enAgarOC.mass > agarObjectController.mass) {
-                    AVO_enemies_possible_killer[index] = enemyList[j];
+                agarObjectController enAgarOC = enemyList[j].GetComponent<agarObjectController>();
+                if (enAgarOC.mass > virusMinSize && enAgarOC.mass > agarObjectController.mass) {
+                    possibleKillers[index] = enemyList[j];
                     index++;
                 }
             }
@@ -417,18 +417,18 @@ public class enemyAiController_2 : MonoBehaviour {
             return;
         }
 
-        GameObject[] AVO_enemies = new GameObject[index];
+        GameObject[] killers = new GameObject[index];
 
         for (int i = 0; i < index; i++) {
-            AVO_enemies[i] = AVO_enemies_possible_killer[i];
+            killers[i] = possibleKillers[i];
         }
 
         //Виявлення вірусів
-        AVO_viruses = new GameObject[virusList.Length];
+        virusesBuffer = new GameObject[virusList.Length];
         index = 0;
         for (int i = 0; i < virusIndex; i++) {
             if (virusList[i]) {
-                AVO_viruses[index] = virusList[i];
+                virusesBuffer[index] = virusList[i];
                 index++;
             }
         }
@@ -437,31 +437,31 @@ public class enemyAiController_2 : MonoBehaviour {
             return;
         }
 
-        GameObject[] AVO_viruses_final = new GameObject[index];
+        GameObject[] virusesFound = new GameObject[index];
         for (int i = 0; i < index; i++) {
-            AVO_viruses_final[i] = AVO_viruses[i];
+            virusesFound[i] = virusesBuffer[i];
         }
 
         GameObject closest_virus_to_be_attacked = null;
-        float AVOF_distance = 10000;
+        float closestDistance = 10000;
         Vector3 closestChargeAtPoint = Vector3.zero;
 
         Vector3 distanceS = agarObjectController.spawnPoint.position - player.transform.position;
         float distanceMagnitudeS = distanceS.magnitude;
 
-        foreach (GameObject virus in AVO_viruses_final) {
-            foreach (GameObject enemy in AVO_enemies) {
+        foreach (GameObject virus in virusesFound) {
+            foreach (GameObject enemy in killers) {
                 //Перевірка відстані атакуючого до вірусу.
                 Vector3 distanceE = virus.transform.position - enemy.transform.position;
 
-                if ((distanceE).magnitude < AVO_checkDistance + distanceMagnitudeS) {
+                if (distanceE.magnitude < checkDistance + distanceMagnitudeS) {
                     //Порахувати точку атаки.
-                    Vector3 AVOB_poit = virus.transform.position + distanceE.normalized * (AVO_safeDistance + distanceMagnitudeS);
-                    Vector3 _distanceEnemyPoint = AVOB_poit - player.transform.position;
-                    if (AVOF_distance > _distanceEnemyPoint.magnitude) {
+                    Vector3 chargePoint = virus.transform.position + distanceE.normalized * (safeDistance + distanceMagnitudeS);
+                    Vector3 _distanceEnemyPoint = chargePoint - player.transform.position;
+                    if (closestDistance > _distanceEnemyPoint.magnitude) {
                         closest_virus_to_be_attacked = virus;
-                        AVOF_distance = _distanceEnemyPoint.magnitude;
-                        closestChargeAtPoint = AVOB_poit;
+                        closestDistance = _distanceEnemyPoint.magnitude;
+                        closestChargeAtPoint = chargePoint;
                     }
                 }
             }
@@ -478,7 +478,7 @@ public class enemyAiController_2 : MonoBehaviour {
 
 
         //ATTACK
-        if (distanceS.magnitude > AVO_chargeDistance) {
+        if (distanceS.magnitude > chargeDistance) {
             //CHARGING
             decidedDirection = distanceS.normalized;
             cancelEjectMass(player.name);
